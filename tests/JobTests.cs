@@ -21,6 +21,7 @@ public class JobTests : IDisposable
 {
     private readonly string m_dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     private Form1 m_form;
+    private IPEndPoint m_any = new IPEndPoint(IPAddress.Any, 0);
 
     public JobTests()
     {
@@ -84,10 +85,9 @@ public class JobTests : IDisposable
     {
         listener.Client.ReceiveTimeout = 10;
         byte[] packet = null;
-        WaitFor(() => { try { packet = packet ?? listener.Receive(ref any); } catch (SocketException) { } return packet != null; }, ms);
+        WaitFor(() => { try { packet = packet ?? listener.Receive(ref m_any); } catch (SocketException) { } return packet != null; }, ms);
         return packet;
     }
-    private IPEndPoint any = new IPEndPoint(IPAddress.Any, 0);
 
     /// <summary>
     /// Lets frames that were already being sent arrive, then drops them.
@@ -97,7 +97,7 @@ public class JobTests : IDisposable
         WaitFor(() => false, 100);
         while (listener.Available > 0)
         {
-            listener.Receive(ref any);
+            listener.Receive(ref m_any);
         }
     }
 
