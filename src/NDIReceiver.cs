@@ -29,6 +29,7 @@ namespace NDIAudioDeembedder
         private UdpClient m_udpClient;
         private int m_playbackBufferSizeMs=0;
         private string m_reaperStreamName;
+        private string m_reaperHost;
         /// <summary>
         /// Starting at zero makes the first non-empty frame with channels raise OnChannelsChanged.
         /// </summary>
@@ -57,11 +58,19 @@ namespace NDIAudioDeembedder
             // The name field is 32 bytes, zero-padded, and longer names are truncated.
             Array.Copy(System.Text.Encoding.ASCII.GetBytes(m_reaperStreamName), 0, m_udpChannelName, 0, Math.Min(m_reaperStreamName.Length, m_udpChannelName.Length));
 
+            m_reaperHost = reaperHost;
             m_udpClient = new UdpClient(reaperHost, 58710);
         }
 
         public void Start()
         {
+            // Stop closes the UDP client and sets the exit flag, so a new start undoes both.
+            if (m_reaperHost != null && m_udpClient == null)
+            {
+                m_udpClient = new UdpClient(m_reaperHost, 58710);
+            }
+            m_exitThread = false;
+
             NDIlib.source_t nDIlib_source_t = new NDIlib.source_t()
             {
                 p_ndi_name = NDI.UTF.StringToUtf8(m_ndiInputName)
@@ -133,13 +142,16 @@ namespace NDIAudioDeembedder
                                 m_channelCount = audioFrame.no_channels;
                             }
 
-                            if(this.DeembedChannels==null || this.DeembedChannels.Length == 0)
+                            // Read once, so that a change from the UI thread applies from the
+                            // next frame.
+                            int[] deembedChannels = this.DeembedChannels;
+                            if(deembedChannels==null || deembedChannels.Length == 0)
                             {
                                 NDIlib.recv_free_audio_v2(m_recvInstancePtr, ref audioFrame);
                                 break;
                             }
 
-                            int deembedChannelCount = this.DeembedChannels.Length;
+                            int deembedChannelCount = deembedChannels.Length;
 
                             if (this.m_udpClient == null)
                             {
@@ -190,7 +202,7 @@ namespace NDIAudioDeembedder
                                 {
                                     double ms = (DateTime.Now - lastLog).TotalMilliseconds;
 
-                                    AddSamplesToBufferedWaveProvider(audioFrame, m_bufferedWaveProvider);
+                                    AddSamplesToBufferedWaveProvider(audioFrame, m_bufferedWaveProvider, deembedChannels);
 
                                     // Playback starts only once more than m_playbackBufferSizeMs
                                     // is queued. With 0 it starts on the first frame.
@@ -205,7 +217,7 @@ namespace NDIAudioDeembedder
                             }
                             else
                             {
-                                SendAudioPacketToReaper(audioFrame);
+                                SendAudioPacketToReaper(audioFrame, deembedChannels);
                             }
 
                             NDIlib.recv_free_audio_v2(m_recvInstancePtr, ref audioFrame);
@@ -234,14 +246,14 @@ namespace NDIAudioDeembedder
         /// * no_samples. Output is interleaved per sample. E.g. 1024 samples with 2 selected
         /// channels make 8192 bytes.
         /// </summary>
-        private unsafe void AddSamplesToBufferedWaveProvider(NDIlib.audio_frame_v2_t audioFrame, BufferedWaveProvider waveProvider)
+        private unsafe void AddSamplesToBufferedWaveProvider(NDIlib.audio_frame_v2_t audioFrame, BufferedWaveProvider waveProvider, int[] deembedChannels)
         {
             float* raw_data = (float*)(void*)audioFrame.p_data;
 
             int lengthInSamples = audioFrame.no_samples;
 
             int totalChannels = audioFrame.no_channels;
-            int channelsToDeembed = this.DeembedChannels.Length;
+            int channelsToDeembed = deembedChannels.Length;
             float* srcPtr = raw_data;
 
             byte[] destByteArray = new byte[lengthInSamples * channelsToDeembed * 4];
@@ -254,7 +266,7 @@ namespace NDIAudioDeembedder
                 bool[] channelChange = new bool[totalChannels];
                 for (int ch = 0; ch < channelChange.Length; ch++)
                 {
-                    channelChange[ch] = (Array.IndexOf<int>(this.DeembedChannels, ch) >= 0);
+                    channelChange[ch] = (Array.IndexOf<int>(deembedChannels, ch) >= 0);
                 }
 
                 for (int s = 0; s < lengthInSamples; s++)
@@ -301,9 +313,9 @@ namespace NDIAudioDeembedder
         /// 41-44, data length 45-46, float data from 47. Integers use BitConverter's machine byte
         /// order.
         /// </summary>
-        private unsafe void SendAudioPacketToReaper(NDIlib.audio_frame_v2_t audioFrame)
+        private unsafe void SendAudioPacketToReaper(NDIlib.audio_frame_v2_t audioFrame, int[] deembedChannels)
         {
-            int deembedChannelCount = this.DeembedChannels.Length;
+            int deembedChannelCount = deembedChannels.Length;
 
             int lengthInSamples = audioFrame.no_samples;
 
@@ -314,7 +326,7 @@ namespace NDIAudioDeembedder
             bool[] channelChange = new bool[audioFrame.no_channels];
             for (int ch = 0; ch < channelChange.Length; ch++)
             {
-                channelChange[ch] = (Array.IndexOf<int>(this.DeembedChannels, ch) >= 0);
+                channelChange[ch] = (Array.IndexOf<int>(deembedChannels, ch) >= 0);
             }
 
             float[] levels = new float[deembedChannelCount];
@@ -384,6 +396,9 @@ namespace NDIAudioDeembedder
         public void Stop()
         {
             m_exitThread = true;
+            // The thread ends within the capture timeout; only then are the receiver and the
+            // outputs that it uses released.
+            m_receiveThread?.Join();
 
             NewTek.NDIlib.recv_destroy(m_recvInstancePtr);
             m_recvInstancePtr = IntPtr.Zero;

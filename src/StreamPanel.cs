@@ -107,7 +107,7 @@ namespace NDIAudioDeembedder
         }
 
         /// <summary>
-        /// A stopped NDIReceiver has lost its UDP client, so every start makes a new one.
+        /// Every start makes a new NDIReceiver with the settings shown.
         /// </summary>
         private void StartStream()
         {

@@ -84,8 +84,6 @@ namespace NewTek
             public ISampleProvider Samples;
             public System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
             public long Delivered;
-            public int FramesOut;
-            public bool Closed;
         }
 
         private static readonly Dictionary<IntPtr, object> s_instances = new Dictionary<IntPtr, object>();
@@ -176,7 +174,7 @@ namespace NewTek
 
         /// <summary>
         /// Gives 20 ms of audio when it is due by the source's clock, or frame_type_none when the
-        /// timeout passes first or the receiver is destroyed meanwhile.
+        /// timeout passes first.
         /// </summary>
         public static frame_type_e recv_capture_v2(IntPtr p_instance, ref video_frame_v2_t p_video_data, ref audio_frame_v2_t p_audio_data, ref metadata_frame_t p_metadata, uint timeout_in_ms)
         {
@@ -197,10 +195,6 @@ namespace NewTek
                 if (due > 0)
                 {
                     Monitor.Wait(r, (int)due);
-                }
-                if (r.Closed)
-                {
-                    return frame_type_e.frame_type_none;
                 }
 
                 int samples = format.SampleRate / 50;
@@ -228,7 +222,6 @@ namespace NewTek
                 p_audio_data.p_data = Marshal.AllocHGlobal(planar.Length * 4);
                 Marshal.Copy(planar, 0, p_audio_data.p_data, planar.Length);
                 r.Delivered += samples;
-                r.FramesOut++;
                 return frame_type_e.frame_type_audio;
             }
         }
@@ -236,15 +229,6 @@ namespace NewTek
         public static void recv_free_audio_v2(IntPtr p_instance, ref audio_frame_v2_t p_audio_data)
         {
             Marshal.FreeHGlobal(p_audio_data.p_data);
-            Receiver r = Get<Receiver>(p_instance);
-            if (r != null)
-            {
-                lock (r)
-                {
-                    r.FramesOut--;
-                    Monitor.PulseAll(r);
-                }
-            }
         }
 
         public static void recv_free_video_v2(IntPtr p_instance, ref video_frame_v2_t p_video_data) { }
@@ -252,8 +236,7 @@ namespace NewTek
         public static void recv_free_metadata(IntPtr p_instance, ref metadata_frame_t p_metadata) { }
 
         /// <summary>
-        /// Wakes a capture that waits, and waits up to a second for frames still held to be freed
-        /// before the file is closed.
+        /// Closes the file at once, even while a capture still reads it.
         /// </summary>
         public static void recv_destroy(IntPtr p_instance)
         {
@@ -264,12 +247,6 @@ namespace NewTek
             }
             lock (r)
             {
-                r.Closed = true;
-                Monitor.PulseAll(r);
-                if (r.FramesOut > 0)
-                {
-                    Monitor.Wait(r, 1000);
-                }
                 r.Reader.Dispose();
             }
             lock (s_instances)

@@ -285,6 +285,16 @@ public class JobTests : IDisposable
             Assert.Equal("Stop", button.Text);
             byte[] packet = Receive(listener);
             Assert.Equal(0.3f, Sample(packet, 0, 0));
+            button.PerformClick();
+
+            // The same receiver, stopped and started again, sends again.
+            var receiver = new NDIReceiver("Stereo", "localhost", "Again") { DeembedChannels = new[] { 1 } };
+            receiver.Start();
+            receiver.Stop();
+            Drain(listener);
+            receiver.Start();
+            Assert.Equal(0.2f, Sample(Receive(listener), 0, 0));
+            receiver.Stop();
         }
     }
 
