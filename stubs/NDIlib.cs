@@ -183,47 +183,44 @@ namespace NewTek
             {
                 return frame_type_e.frame_type_none;
             }
-            lock (r)
+            WaveFormat format = r.Samples.WaveFormat;
+            long due = r.Delivered * 1000 / format.SampleRate - r.Clock.ElapsedMilliseconds;
+            if (due > timeout_in_ms)
             {
-                WaveFormat format = r.Samples.WaveFormat;
-                long due = r.Delivered * 1000 / format.SampleRate - r.Clock.ElapsedMilliseconds;
-                if (due > timeout_in_ms)
-                {
-                    Monitor.Wait(r, (int)timeout_in_ms);
-                    return frame_type_e.frame_type_none;
-                }
-                if (due > 0)
-                {
-                    Monitor.Wait(r, (int)due);
-                }
-
-                int samples = format.SampleRate / 50;
-                int channels = format.Channels;
-                float[] interleaved = new float[samples * channels];
-                for (int read = 0; read < interleaved.Length;)
-                {
-                    int n = r.Samples.Read(interleaved, read, interleaved.Length - read);
-                    if (n == 0)
-                    {
-                        r.Reader.Position = 0;
-                    }
-                    read += n;
-                }
-                float[] planar = new float[interleaved.Length];
-                for (int i = 0; i < interleaved.Length; i++)
-                {
-                    planar[(i % channels) * samples + i / channels] = interleaved[i];
-                }
-
-                p_audio_data.sample_rate = format.SampleRate;
-                p_audio_data.no_channels = channels;
-                p_audio_data.no_samples = samples;
-                p_audio_data.channel_stride_in_bytes = samples * 4;
-                p_audio_data.p_data = Marshal.AllocHGlobal(planar.Length * 4);
-                Marshal.Copy(planar, 0, p_audio_data.p_data, planar.Length);
-                r.Delivered += samples;
-                return frame_type_e.frame_type_audio;
+                Thread.Sleep((int)timeout_in_ms);
+                return frame_type_e.frame_type_none;
             }
+            if (due > 0)
+            {
+                Thread.Sleep((int)due);
+            }
+
+            int samples = format.SampleRate / 50;
+            int channels = format.Channels;
+            float[] interleaved = new float[samples * channels];
+            for (int read = 0; read < interleaved.Length;)
+            {
+                int n = r.Samples.Read(interleaved, read, interleaved.Length - read);
+                if (n == 0)
+                {
+                    r.Reader.Position = 0;
+                }
+                read += n;
+            }
+            float[] planar = new float[interleaved.Length];
+            for (int i = 0; i < interleaved.Length; i++)
+            {
+                planar[(i % channels) * samples + i / channels] = interleaved[i];
+            }
+
+            p_audio_data.sample_rate = format.SampleRate;
+            p_audio_data.no_channels = channels;
+            p_audio_data.no_samples = samples;
+            p_audio_data.channel_stride_in_bytes = samples * 4;
+            p_audio_data.p_data = Marshal.AllocHGlobal(planar.Length * 4);
+            Marshal.Copy(planar, 0, p_audio_data.p_data, planar.Length);
+            r.Delivered += samples;
+            return frame_type_e.frame_type_audio;
         }
 
         public static void recv_free_audio_v2(IntPtr p_instance, ref audio_frame_v2_t p_audio_data)
@@ -245,10 +242,7 @@ namespace NewTek
             {
                 return;
             }
-            lock (r)
-            {
-                r.Reader.Dispose();
-            }
+            r.Reader.Dispose();
             lock (s_instances)
             {
                 s_instances.Remove(p_instance);
