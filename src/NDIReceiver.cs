@@ -71,26 +71,26 @@ namespace NDIAudioDeembedder
             }
             m_exitThread = false;
 
-            NDIlib.source_t nDIlib_source_t = new NDIlib.source_t()
+            NDIlib.source_t source = new NDIlib.source_t()
             {
                 p_ndi_name = NDI.UTF.StringToUtf8(m_ndiInputName)
             };
 
-            NDIlib.recv_create_v3_t nDIlib_recv_create_v3_t = new NDIlib.recv_create_v3_t()
+            NDIlib.recv_create_v3_t recvSettings = new NDIlib.recv_create_v3_t()
             {
-                source_to_connect_to = nDIlib_source_t,
+                source_to_connect_to = source,
                 color_format = NDIlib.recv_color_format_e.recv_color_format_BGRX_BGRA,
                 bandwidth = NDIlib.recv_bandwidth_e.recv_bandwidth_audio_only,
                 allow_video_fields = false,
                 p_ndi_recv_name = NDI.UTF.StringToUtf8("NDI Audio Deembedder")
             };
 
-            m_recvInstancePtr = NDIlib.recv_create_v3(ref nDIlib_recv_create_v3_t);
+            m_recvInstancePtr = NDIlib.recv_create_v3(ref recvSettings);
 
             // Both UTF-8 buffers are released right after the create call; nothing later reads
             // them.
-            Marshal.FreeHGlobal(nDIlib_source_t.p_ndi_name);
-            Marshal.FreeHGlobal(nDIlib_recv_create_v3_t.p_ndi_recv_name);
+            Marshal.FreeHGlobal(source.p_ndi_name);
+            Marshal.FreeHGlobal(recvSettings.p_ndi_recv_name);
 
             // If the receiver cannot be created, no thread starts and Start returns without error.
             if (m_recvInstancePtr != IntPtr.Zero)
@@ -258,15 +258,15 @@ namespace NDIAudioDeembedder
 
             byte[] destByteArray = new byte[lengthInSamples * channelsToDeembed * 4];
             // Pinning keeps destPtr valid during the copy; the handle is always freed in finally.
-            GCHandle unsafeByteArray = GCHandle.Alloc(destByteArray, GCHandleType.Pinned);
+            GCHandle destHandle = GCHandle.Alloc(destByteArray, GCHandleType.Pinned);
             float[] levels = new float[channelsToDeembed];
             try
             {
                 float* destPtr = (float*)(void*)Marshal.UnsafeAddrOfPinnedArrayElement(destByteArray, 0);
-                bool[] channelChange = new bool[totalChannels];
-                for (int ch = 0; ch < channelChange.Length; ch++)
+                bool[] channelSelected = new bool[totalChannels];
+                for (int ch = 0; ch < channelSelected.Length; ch++)
                 {
-                    channelChange[ch] = (Array.IndexOf<int>(deembedChannels, ch) >= 0);
+                    channelSelected[ch] = (Array.IndexOf<int>(deembedChannels, ch) >= 0);
                 }
 
                 for (int s = 0; s < lengthInSamples; s++)
@@ -274,7 +274,7 @@ namespace NDIAudioDeembedder
                     int c = 0;
                     for (int ch = 0; ch < totalChannels; ch++)
                     {
-                        if (channelChange[ch])
+                        if (channelSelected[ch])
                         {
                             float v = srcPtr[ch * lengthInSamples + s];
                             levels[c++] += v*v;
@@ -291,7 +291,7 @@ namespace NDIAudioDeembedder
             }
             finally
             {
-                unsafeByteArray.Free();
+                destHandle.Free();
             }
             for (int i = 0; i < levels.Length; i++)
             {
@@ -323,10 +323,10 @@ namespace NDIAudioDeembedder
             // 1920-sample frame becomes 6 packets.
             int maxSamplesPerPacket = 10240 / (deembedChannelCount * 4);
 
-            bool[] channelChange = new bool[audioFrame.no_channels];
-            for (int ch = 0; ch < channelChange.Length; ch++)
+            bool[] channelSelected = new bool[audioFrame.no_channels];
+            for (int ch = 0; ch < channelSelected.Length; ch++)
             {
-                channelChange[ch] = (Array.IndexOf<int>(deembedChannels, ch) >= 0);
+                channelSelected[ch] = (Array.IndexOf<int>(deembedChannels, ch) >= 0);
             }
 
             float[] levels = new float[deembedChannelCount];
@@ -358,22 +358,22 @@ namespace NDIAudioDeembedder
 
                 //starting index of sample block
                 int blockLength = lastSample - sampleStartIndex;
-                int ch0 = -1;
+                int outputChannel = -1;
                 for (int ch = 0; ch < audioFrame.no_channels; ch++)
                 {
-                    if(channelChange[ch])
+                    if(channelSelected[ch])
                     {
-                        ch0++;
+                        outputChannel++;
                         //starting index for channel
                         int channelStart = ch * audioFrame.no_samples + sampleStartIndex;
                         for (int s = 0; s < blockLength; s++)
                         {
                             float v = srcPtr[channelStart + s];
-                            levels[ch0] += v * v;
+                            levels[outputChannel] += v * v;
                             // Within a packet each channel's block is contiguous (planar). E.g.
                             // with 320 samples the second selected channel starts at byte 47 +
                             // 1280.
-                            Array.Copy(BitConverter.GetBytes(v), 0, destByteArray, 47 + ((s+ch0*blockLength)*4), 4);
+                            Array.Copy(BitConverter.GetBytes(v), 0, destByteArray, 47 + ((s+outputChannel*blockLength)*4), 4);
                         }
                     }
                 }
