@@ -248,13 +248,11 @@ namespace NDIAudioDeembedder
         /// </summary>
         private unsafe void AddSamplesToBufferedWaveProvider(NDIlib.audio_frame_v2_t audioFrame, BufferedWaveProvider waveProvider, int[] deembedChannels)
         {
-            float* raw_data = (float*)(void*)audioFrame.p_data;
-
             int lengthInSamples = audioFrame.no_samples;
 
             int totalChannels = audioFrame.no_channels;
             int channelsToDeembed = deembedChannels.Length;
-            float* srcPtr = raw_data;
+            float* srcPtr = (float*)audioFrame.p_data;
 
             byte[] destByteArray = new byte[lengthInSamples * channelsToDeembed * 4];
             // Pinning keeps destPtr valid during the copy; the handle is always freed in finally.
@@ -262,11 +260,11 @@ namespace NDIAudioDeembedder
             float[] levels = new float[channelsToDeembed];
             try
             {
-                float* destPtr = (float*)(void*)Marshal.UnsafeAddrOfPinnedArrayElement(destByteArray, 0);
+                float* destPtr = (float*)Marshal.UnsafeAddrOfPinnedArrayElement(destByteArray, 0);
                 bool[] channelSelected = new bool[totalChannels];
                 for (int ch = 0; ch < channelSelected.Length; ch++)
                 {
-                    channelSelected[ch] = (Array.IndexOf<int>(deembedChannels, ch) >= 0);
+                    channelSelected[ch] = (Array.IndexOf(deembedChannels, ch) >= 0);
                 }
 
                 for (int s = 0; s < lengthInSamples; s++)
@@ -326,7 +324,7 @@ namespace NDIAudioDeembedder
             bool[] channelSelected = new bool[audioFrame.no_channels];
             for (int ch = 0; ch < channelSelected.Length; ch++)
             {
-                channelSelected[ch] = (Array.IndexOf<int>(deembedChannels, ch) >= 0);
+                channelSelected[ch] = (Array.IndexOf(deembedChannels, ch) >= 0);
             }
 
             float[] levels = new float[deembedChannelCount];
@@ -353,11 +351,8 @@ namespace NDIAudioDeembedder
                 // Two bytes suffice because the payload never exceeds 10240 bytes.
                 Array.Copy(BitConverter.GetBytes((short)dataLength), 0, destByteArray, 45, 2);
 
-                byte* raw_data = (byte*)(void*)audioFrame.p_data;
-                float* srcPtr = (float*)raw_data;
+                float* srcPtr = (float*)audioFrame.p_data;
 
-                //starting index of sample block
-                int blockLength = lastSample - sampleStartIndex;
                 int outputChannel = -1;
                 for (int ch = 0; ch < audioFrame.no_channels; ch++)
                 {
@@ -366,14 +361,14 @@ namespace NDIAudioDeembedder
                         outputChannel++;
                         //starting index for channel
                         int channelStart = ch * audioFrame.no_samples + sampleStartIndex;
-                        for (int s = 0; s < blockLength; s++)
+                        for (int s = 0; s < nSamples; s++)
                         {
                             float v = srcPtr[channelStart + s];
                             levels[outputChannel] += v * v;
                             // Within a packet each channel's block is contiguous (planar). E.g.
                             // with 320 samples the second selected channel starts at byte 47 +
                             // 1280.
-                            Array.Copy(BitConverter.GetBytes(v), 0, destByteArray, 47 + ((s+outputChannel*blockLength)*4), 4);
+                            Array.Copy(BitConverter.GetBytes(v), 0, destByteArray, 47 + ((s+outputChannel*nSamples)*4), 4);
                         }
                     }
                 }
