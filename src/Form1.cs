@@ -22,7 +22,8 @@ namespace NDIAudioDeembedder
         /// in it as AdditionalConversions. Then every panel is disposed.
         /// </summary>
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
-        {            State s = streamPanel1.GetState();
+        {
+            State s = streamPanel1.GetState();
             // The first tab holds streamPanel1 and the last tab is "+ Add Stream", so only indices
             // 1 to Count-2 hold extra panels.
             if (tabControl1.TabPages.Count > 2)
@@ -38,8 +39,8 @@ namespace NDIAudioDeembedder
             // File.Create replaces any earlier state file completely.
             using (FileStream f = File.Create(GetSaveFile()))
             {
-                XmlSerializer s2 = new XmlSerializer(typeof(State));
-                s2.Serialize(f, s);
+                XmlSerializer serializer = new XmlSerializer(typeof(State));
+                serializer.Serialize(f, s);
             }
 
             streamPanel1.Dispose();
@@ -73,8 +74,8 @@ namespace NDIAudioDeembedder
                 {
                     using (FileStream f = File.OpenRead(GetSaveFile()))
                     {
-                        XmlSerializer s2 = new XmlSerializer(typeof(State));
-                            s = (State)s2.Deserialize(f);
+                        XmlSerializer serializer = new XmlSerializer(typeof(State));
+                            s = (State)serializer.Deserialize(f);
 
                     }
                 }
